@@ -1,31 +1,24 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Xunit;
 
 namespace StockTransfer.Tests
 {
     public class ProgramTests
     {
-        // Writes the settings beside the built program, runs it as its users do and returns what it printed.
-        // The program ends in Console.ReadKey, which throws on redirected input: its exit code is not read.
+        // Writes the shipped App.config, with the given changes, beside the built program, runs it as its
+        // users do and returns what it printed. The program ends in Console.ReadKey, which throws on
+        // redirected input: its exit code is not read.
         static string Run(params string[] changes)
         {
-            var settings = new Dictionary<string, string>
-            {
-                ["ServerType"] = "HANA", ["ServerName"] = "localhost:30015", ["DatabaseName"] = "SBODEMO",
-                ["DatabaseUserName"] = "SYSTEM", ["DatabasePassword"] = "", ["SapUserName"] = "manager",
-                ["SapPassword"] = "", ["ItemCode"] = "A00001", ["BatchNumber"] = "", ["Quantity"] = "2",
-                ["FromWarehouseCode"] = "01", ["FromBinAbsEntry"] = "", ["ToWarehouseCode"] = "02", ["ToBinAbsEntry"] = ""
-            };
-            for (var i = 0; i < changes.Length; i += 2)
-                settings[changes[i]] = changes[i + 1];
             var folder = AppContext.BaseDirectory;
-            File.WriteAllText(Path.Combine(folder, "StockTransfer.dll.config"), "<configuration><appSettings>"
-                + string.Concat(settings.Select(s => "<add key=\"" + s.Key + "\" value=\"" + s.Value + "\" />"))
-                + "</appSettings></configuration>");
+            var config = XDocument.Load(Path.Combine(folder, "Shipped.config"));
+            for (var i = 0; i < changes.Length; i += 2)
+                config.Descendants("add").Single(a => (string)a.Attribute("key") == changes[i]).SetAttributeValue("value", changes[i + 1]);
+            config.Save(Path.Combine(folder, "StockTransfer.dll.config"));
             var start = new ProcessStartInfo("dotnet", "StockTransfer.dll")
             {
                 WorkingDirectory = folder,
@@ -47,8 +40,8 @@ namespace StockTransfer.Tests
             var output = Run("BatchNumber", "B1", "FromBinAbsEntry", "5", "ToBinAbsEntry", "6");
 
             Assert.Contains(" Connection to company successful.", output);
-            Assert.Contains("   Stock transfer: A00001 x 2 from 01 to 02, batch B1 x 2, batFromWarehouse bin 5 x 2 batch base line 0,"
-                + " batToWarehouse bin 6 x 2 batch base line 0" + Environment.NewLine, output);
+            Assert.Contains("   Stock transfer: A00001 x 1 from 01 to 02, batch B1 x 1, batFromWarehouse bin 5 x 1 batch base line 0,"
+                + " batToWarehouse bin 6 x 1 batch base line 0" + Environment.NewLine, output);
             Assert.Contains("   Successfully done in ", output);
         }
 
@@ -57,7 +50,7 @@ namespace StockTransfer.Tests
         {
             var output = Run("FromBinAbsEntry", "0", "ToBinAbsEntry", "6");
 
-            Assert.Contains("   Stock transfer: A00001 x 2 from 01 to 02, batToWarehouse bin 6 x 2" + Environment.NewLine, output);
+            Assert.Contains("   Stock transfer: A00001 x 1 from 01 to 02, batToWarehouse bin 6 x 1" + Environment.NewLine, output);
             Assert.Contains("   Successfully done in ", output);
         }
 
